@@ -1,0 +1,77 @@
+using System;
+using System.Windows;
+using System.Windows.Browser;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Ink;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+using Microsoft.SharePoint.Client;
+
+namespace Microsoft.ProductivityHub.SilverlightBookshelf
+{
+    public partial class MyFavoritesControl : UserControl
+    {
+        private SharePointData sd = new SharePointData();
+        private System.Collections.Generic.List<ContentItem> _contentItems = null;
+        public MyFavoritesControl()
+        {
+            InitializeComponent();
+            sd.DataLoadedEvent += new SharePointData.DataLoaded(sd_DataLoadedEvent);
+        }
+        public void LoadData()
+        {
+            sd.QueryFavorites();
+        }
+
+        private void sd_DataLoadedEvent(System.Collections.Generic.List<ContentItem> contentItems)
+        {
+            _contentItems = contentItems;
+
+            // Populate the favorites control:
+            favoritesContentControl.ItemsSource = _contentItems;
+        }
+
+        private void ScrollViewer_MouseWheel(object sender, MouseWheelEventArgs e)
+        {
+            double topOffset = scrollView.VerticalOffset - (e.Delta / 3);
+            if (topOffset < 0)
+            {
+                scrollView.ScrollToVerticalOffset(0);
+            }
+            else if (topOffset > scrollView.ExtentHeight)
+            {
+                scrollView.ScrollToVerticalOffset(scrollView.ExtentHeight);
+            }
+            else
+            {
+                scrollView.ScrollToVerticalOffset(topOffset);
+            }
+            e.Handled = true;
+        }
+
+        private void Title_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            string docUrl = (sender as TextBlock).Tag as string;
+            if(!string.IsNullOrEmpty(docUrl))
+            {
+                string url = ApplicationContext.Current.Url;
+                if (!string.IsNullOrEmpty(url))
+                {
+                    HtmlPage.Window.Navigate(new Uri(docUrl));
+                }
+            }
+        }
+
+        private void RemoveFavorite_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            string docUrl = (sender as TextBlock).Tag as string;
+            string url = ApplicationContext.Current.Url;
+            if (!string.IsNullOrEmpty(url))
+            {
+                HtmlPage.Window.Invoke("hub10_RemoveFavorite", docUrl);
+                this.LoadData();
+            }
+        }
+    }
+}

@@ -12,7 +12,7 @@ namespace ImportHub2007Content{
         public Arguments(string[] Args)
         {
             Parameters = new StringDictionary();
-            Regex Spliter = new Regex(@"^-{1,2}|^=",
+            Regex Spliter = new Regex(@"^-{1,2}|=",
                 RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
             Regex Remover = new Regex(@"^['""]?(.*?)['""]?$",

@@ -44,7 +44,7 @@ namespace ImportHub2007Content{
         /// </summary>
         private void LoadFiles()
         {
-            string assemblyPath = Path.Combine(Directory.GetCurrentDirectory(), @"Hub2007Exported\");
+            string assemblyPath = Path.Combine(Directory.GetCurrentDirectory(), @"Hub2007Exported/");
             FileStream fs = null;
             XmlSerializer xmlSerializer = null;
 
@@ -52,7 +52,7 @@ namespace ImportHub2007Content{
             {
                 Log("Loading products data from file...");
 
-                string productsFile = assemblyPath + @"ProductsList\ProductsListMetadata.xml";
+                string productsFile = assemblyPath + @"ProductsList/ProductsListMetadata.xml";
                 fs = new FileStream(productsFile, FileMode.Open);
                 xmlSerializer = new XmlSerializer(typeof(List<Product>));
                 List<Product> productItems = (xmlSerializer.Deserialize(fs)) as List<Product>;
@@ -74,7 +74,7 @@ namespace ImportHub2007Content{
                 Log("Loading forums data from file...");
                 Console.WriteLine("Loading forums data from file...");
 
-                string forumsFile = assemblyPath + @"Forums\ForumsMetadata.xml";
+                string forumsFile = assemblyPath + @"Forums/ForumsMetadata.xml";
                 fs = new FileStream(forumsFile, FileMode.Open);
                 xmlSerializer = new XmlSerializer(typeof(List<ForumDiscussionItem>));
                 List<ForumDiscussionItem> forumsItems = (xmlSerializer.Deserialize(fs)) as List<ForumDiscussionItem>;
@@ -94,7 +94,7 @@ namespace ImportHub2007Content{
             try
             {
                 
-                string coachesFile = assemblyPath + @"CoachesList\CoachesListMetadata.xml";
+                string coachesFile = assemblyPath + @"CoachesList/CoachesListMetadata.xml";
                 fs = new FileStream(coachesFile, FileMode.Open);
                 xmlSerializer = new XmlSerializer(typeof(List<Coach>));
                 List<Coach> coachesItems = (xmlSerializer.Deserialize(fs)) as List<Coach>;
@@ -112,7 +112,7 @@ namespace ImportHub2007Content{
 
             try
             {
-                string contentLibFile = assemblyPath + @"ContentLibrary\ContentLibraryMetadata.xml";
+                string contentLibFile = assemblyPath + @"ContentLibrary/ContentLibraryMetadata.xml";
                 fs = new FileStream(contentLibFile, FileMode.Open);
                 xmlSerializer = new XmlSerializer(typeof(List<ContentLibraryItem>));
                 List<ContentLibraryItem> contentItems = (xmlSerializer.Deserialize(fs)) as List<ContentLibraryItem>;
@@ -364,7 +364,7 @@ namespace ImportHub2007Content{
                             // import the file
                             if (forceImportAll || processItem)
                             {
-                                string source = Path.Combine(Directory.GetCurrentDirectory(), @"Hub2007Exported\ContentLibrary\" + item.FileName);
+                                string source = Path.Combine(Directory.GetCurrentDirectory(), @"Hub2007Exported/ContentLibrary/" + item.FileName);
                                 SPFile importedFile = null;
 
                                 using (FileStream stream = new FileStream(source, FileMode.Open))

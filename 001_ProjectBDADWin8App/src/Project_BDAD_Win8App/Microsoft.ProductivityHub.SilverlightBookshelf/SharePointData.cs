@@ -216,6 +216,34 @@ namespace Microsoft.ProductivityHub.SilverlightBookshelf
             QueryItems(_topRatedItemsCamlQuery);
         }
 
+        public void QueryFeaturedVideo()
+        {
+            QueryListItems(_featuredVideoItemsCamlQuery, new ClientRequestSucceededEventHandler(OnFeaturedVideoSucceeded));
+        }
+
+        private void QueryItems(string camlQuery)
+        {
+            QueryListItems(camlQuery, new ClientRequestSucceededEventHandler(OnSucceeded));
+        }
+
+        private void QueryListItems(string camlQuery, ClientRequestSucceededEventHandler onSucceeded)
+        {
+            try
+            {
+                ClientRequestFailedEventHandler onFail = new ClientRequestFailedEventHandler(OnFailed);
+                ClientContext context = new ClientContext(CurrentWebUrl);
+                CamlQuery query = new CamlQuery();
+                query.ViewXml = camlQuery;
+                _listItems = context.Web.Lists.GetByTitle(_docLibName).GetItems(query);
+                context.Load(_listItems);
+                context.ExecuteQueryAsync(onSucceeded, onFail);
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show(e.Message + " " + e.StackTrace);
+            }
+        }
+
         /* ----------------- User ----------------- */
         private void OnGetUserSuccess(object sender, ClientRequestSucceededEventArgs e)
         {

@@ -303,6 +303,7 @@ namespace ImportHub2007Content{
                     
                     // Update item.
                     sourceItem.Update();
+                    ctx.ExecuteQuery();
 
                     Log("ImportCoaches: Created listitem for Coach " + item.Title);
                 }
@@ -312,8 +313,6 @@ namespace ImportHub2007Content{
                     Log(ex.Message + ex.StackTrace);
                 }
             }
-
-            ctx.ExecuteQuery();
 
             Log("ImportCoaches: Done importing Coaches list");
             Console.WriteLine("ImportCoaches: Done importing Coaches list");
@@ -399,7 +398,7 @@ namespace ImportHub2007Content{
                                 }
                                 else
                                 {
-                                    fileListItem["Product"] = "999;ImportedProductNotFound";
+                                    fileListItem["Product"] = "999;#ImportedProductNotFound";
                                 }
 
                                 fileListItem.Update();

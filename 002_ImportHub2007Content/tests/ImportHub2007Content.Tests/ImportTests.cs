@@ -79,6 +79,7 @@ namespace ImportHub2007Content.Tests
             Assert.Equal("Pivot tables in five steps", (string)pivot.Attribute("Title"));
             Assert.Equal("Summarise a sheet with a pivot table.", (string)pivot.Attribute("Abstract"));
             Assert.Equal("2;#Excel", (string)pivot.Attribute("Product"));
+            Assert.Equal("999;#ImportedProductNotFound", (string)items.Single(i => (string)i.Attribute("FileLeafRef") == "OrgChartsInVisio.txt").Attribute("Product"));
             Assert.Equal(new[] { "true", "true", "false" },
                 new[] { "IsVideoContent", "AppearsInRotator", "IsFeaturedContent" }.Select(f => (string)pivot.Attribute(f)));
             Assert.Contains("ImportContentLibrary: Done importing content library", _hub.Log);
@@ -94,7 +95,7 @@ namespace ImportHub2007Content.Tests
             string document = Path.Combine(hub.Site, "ContentLibrary", "MailMergeQuickReference.txt");
             File.WriteAllText(document, "edited in the target");
 
-            hub.Run("YNN", "-target " + Hub.TargetUrl);
+            hub.Run("YNNN", "-target " + Hub.TargetUrl);
 
             Assert.Equal(3, hub.Items("Products").Count);
             Assert.Equal(3, XDocument.Load(Path.Combine(hub.Site, "Navigation.xml")).Descendants("Node").Count(n => n.Element("Property") != null));

@@ -139,7 +139,7 @@ namespace Microsoft.ProductivityHub.SilverlightBookshelf
                     content.Abstract = (string)item["Abstract"];
                     content.Difficulty = (string)item["Difficulty"];
                     content.Title = (string)item["Title"];
-                    content.Product = ((FieldLookupValue)item["Product"]).LookupValue;
+                    content.Product = item["Product"] != null ? ((FieldLookupValue)item["Product"]).LookupValue : string.Empty;
                     content.DocUrl = GetAbsoluteUrlForContent((string)item["FileLeafRef"]);
                     content.IconUrl = GetLocalUrlForIcon((string)item["DocIcon"]);
                     if (item["RatingCount"] != null)
@@ -182,7 +182,7 @@ namespace Microsoft.ProductivityHub.SilverlightBookshelf
                 content.Abstract = (string)item["Abstract"];
                 content.Difficulty = (string)item["Difficulty"];
                 content.Title = (string)item["Title"];
-                content.Product = ((FieldLookupValue)item["Product"]).LookupValue;
+                content.Product = item["Product"] != null ? ((FieldLookupValue)item["Product"]).LookupValue : string.Empty;
                 content.DocUrl = GetAbsoluteUrlForContent((string)item["FileLeafRef"]);
                 content.IconUrl = GetAbsoluteUrlForIcon((string)item["DocIcon"]);
                 if (item["RatingCount"] != null)

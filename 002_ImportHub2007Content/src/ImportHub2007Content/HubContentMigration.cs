@@ -44,7 +44,7 @@ namespace ImportHub2007Content{
         /// </summary>
         private void LoadFiles()
         {
-            string assemblyPath = Path.Combine(Directory.GetCurrentDirectory(), @"Hub2007Exported/");
+            string exportedPath = Path.Combine(Directory.GetCurrentDirectory(), @"Hub2007Exported/");
             FileStream fs = null;
             XmlSerializer xmlSerializer = null;
 
@@ -52,7 +52,7 @@ namespace ImportHub2007Content{
             {
                 Log("Loading products data from file...");
 
-                string productsFile = assemblyPath + @"ProductsList/ProductsListMetadata.xml";
+                string productsFile = exportedPath + @"ProductsList/ProductsListMetadata.xml";
                 fs = new FileStream(productsFile, FileMode.Open);
                 xmlSerializer = new XmlSerializer(typeof(List<Product>));
                 List<Product> productItems = (xmlSerializer.Deserialize(fs)) as List<Product>;
@@ -74,7 +74,7 @@ namespace ImportHub2007Content{
                 Log("Loading forums data from file...");
                 Console.WriteLine("Loading forums data from file...");
 
-                string forumsFile = assemblyPath + @"Forums/ForumsMetadata.xml";
+                string forumsFile = exportedPath + @"Forums/ForumsMetadata.xml";
                 fs = new FileStream(forumsFile, FileMode.Open);
                 xmlSerializer = new XmlSerializer(typeof(List<ForumDiscussionItem>));
                 List<ForumDiscussionItem> forumsItems = (xmlSerializer.Deserialize(fs)) as List<ForumDiscussionItem>;
@@ -94,7 +94,7 @@ namespace ImportHub2007Content{
             try
             {
                 
-                string coachesFile = assemblyPath + @"CoachesList/CoachesListMetadata.xml";
+                string coachesFile = exportedPath + @"CoachesList/CoachesListMetadata.xml";
                 fs = new FileStream(coachesFile, FileMode.Open);
                 xmlSerializer = new XmlSerializer(typeof(List<Coach>));
                 List<Coach> coachesItems = (xmlSerializer.Deserialize(fs)) as List<Coach>;
@@ -112,7 +112,7 @@ namespace ImportHub2007Content{
 
             try
             {
-                string contentLibFile = assemblyPath + @"ContentLibrary/ContentLibraryMetadata.xml";
+                string contentLibFile = exportedPath + @"ContentLibrary/ContentLibraryMetadata.xml";
                 fs = new FileStream(contentLibFile, FileMode.Open);
                 xmlSerializer = new XmlSerializer(typeof(List<ContentLibraryItem>));
                 List<ContentLibraryItem> contentItems = (xmlSerializer.Deserialize(fs)) as List<ContentLibraryItem>;
@@ -146,11 +146,11 @@ namespace ImportHub2007Content{
             string targetProductId = "999";
             string productString = "ImportedProductNotFound";
             string trimmedProductString = item.Product.Replace(";#", ";").Trim(';');
-            string[] _tmpVals = trimmedProductString.Split(';');
+            string[] productValues = trimmedProductString.Split(';');
 
-            if (_tmpVals.Length > 0)
+            if (productValues.Length > 0)
             {
-                productString = _tmpVals[0];
+                productString = productValues[0];
             }
 
             if (IsProductValid(productString, out targetProductId))
@@ -185,7 +185,6 @@ namespace ImportHub2007Content{
         {
             ClientContext ctx = new ClientContext(TargetUrl);
             ctx.Credentials = CredentialCache.DefaultCredentials;
-            Web web = ctx.Web;
             List forumList = ctx.Web.Lists.GetByTitle("Forums");
             ListItem newDiscussionItem = null;
             
@@ -207,11 +206,11 @@ namespace ImportHub2007Content{
                     string targetProductId = "999"; 
                     string productString = "ImportedProductNotFound";
                     string trimmedProductString = item.Product.Replace(";#", ";").Trim(';');
-                    string[] _tmpVals = trimmedProductString.Split(';');
+                    string[] productValues = trimmedProductString.Split(';');
                 
-                    if (_tmpVals.Length > 0)
+                    if (productValues.Length > 0)
                     {
-                        productString = _tmpVals[0];
+                        productString = productValues[0];
                     }
 
                     if (IsProductValid(productString, out targetProductId))
@@ -256,8 +255,7 @@ namespace ImportHub2007Content{
         {
             ClientContext ctx = new ClientContext(TargetUrl);
             ctx.Credentials = CredentialCache.DefaultCredentials;
-            Web web = ctx.Web;
-            List productList = ctx.Web.Lists.GetByTitle("Coaches");
+            List coachesList = ctx.Web.Lists.GetByTitle("Coaches");
             ListItemCreationInformation itemCreateInfo = new ListItemCreationInformation();
 
             foreach (Coach item in coaches)
@@ -265,22 +263,22 @@ namespace ImportHub2007Content{
                 try
                 {
                     // create destination item.
-                    ListItem sourceItem = productList.AddItem(itemCreateInfo);
+                    ListItem destinationItem = coachesList.AddItem(itemCreateInfo);
 
                     // Set the appropriate field values
-                    sourceItem["Title"] = item.Title;
-                    sourceItem["PreferredName"] = item.Title;
-                    sourceItem["Availability"] = item.Availability;
-                    sourceItem["ContactMethod"] = item.ContactMethod;
+                    destinationItem["Title"] = item.Title;
+                    destinationItem["PreferredName"] = item.Title;
+                    destinationItem["Availability"] = item.Availability;
+                    destinationItem["ContactMethod"] = item.ContactMethod;
 
                     // Coach is a user field, we need to get the user id in this target farm
                     // for this user. 
                     int userId = GetUserIdFromLogon(item.DomainUserName);
-                    sourceItem["CoachName"] = userId + ";#" + item.DomainUserName;
+                    destinationItem["CoachName"] = userId + ";#" + item.DomainUserName;
 
-                    sourceItem["Feature"] = item.Features;
-                    sourceItem["Group"] = item.Group;
-                    sourceItem["Picture"] = item.PictureUrl;
+                    destinationItem["Feature"] = item.Features;
+                    destinationItem["Group"] = item.Group;
+                    destinationItem["Picture"] = item.PictureUrl;
 
                     // Product is a multi lookup
                     string targetProductId = "999";
@@ -299,10 +297,10 @@ namespace ImportHub2007Content{
                     {
                         productVals = string.Join(";#", lookups.ToArray());
                     }
-                    sourceItem["Product"] = productVals;
+                    destinationItem["Product"] = productVals;
                     
                     // Update item.
-                    sourceItem.Update();
+                    destinationItem.Update();
                     ctx.ExecuteQuery();
 
                     Log("ImportCoaches: Created listitem for Coach " + item.Title);
@@ -385,11 +383,11 @@ namespace ImportHub2007Content{
                                 string targetProductId = "999"; 
                                 string productString = "ImportedProductNotFound";
                                 string trimmedProductString = item.Product.Replace(";#", ";").Trim(';');
-                                string[] _tmpVals = trimmedProductString.Split(';');
+                                string[] productValues = trimmedProductString.Split(';');
 
-                                if (_tmpVals.Length > 0)
+                                if (productValues.Length > 0)
                                 {
-                                    productString = _tmpVals[0];
+                                    productString = productValues[0];
                                 }
                                 
                                 if (IsProductValid(productString, out targetProductId))
@@ -554,7 +552,6 @@ namespace ImportHub2007Content{
                 ClientContext clientContext = new ClientContext(TargetUrl);
                 clientContext.Credentials = CredentialCache.DefaultCredentials;
 
-                Web web = clientContext.Web;
                 User user = clientContext.Web.EnsureUser(logon);
                 clientContext.Load(user);
                 clientContext.ExecuteQuery();                

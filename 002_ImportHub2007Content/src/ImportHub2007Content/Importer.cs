@@ -67,12 +67,12 @@ namespace ImportHub2007Content{
                     }
 
                     // create destination item.
-                    ListItem sourceItem = productList.AddItem(itemCreateInfo);
-                    sourceItem["Title"] = item.Title;
-                    sourceItem.Update();
+                    ListItem destinationItem = productList.AddItem(itemCreateInfo);
+                    destinationItem["Title"] = item.Title;
+                    destinationItem.Update();
                     ctx.ExecuteQuery();
 
-                    _availableProductsInTarget.Add(item.Title, sourceItem.Id.ToString());
+                    _availableProductsInTarget.Add(item.Title, destinationItem.Id.ToString());
                     AddProductToNavigation(item.Title);
 
                     Log("ImportProductList: Created listitem for Product " + item.Title);

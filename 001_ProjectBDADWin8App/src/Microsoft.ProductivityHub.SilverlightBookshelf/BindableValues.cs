@@ -153,7 +153,7 @@ namespace Microsoft.ProductivityHub.SilverlightBookshelf
                 if (_ratingGradientBrush == null)
                 {
                     GradientStop gs1 = new GradientStop();
-                    gs1.Color = Color.FromArgb(Convert.ToByte(255), Convert.ToByte("D1", 16), Convert.ToByte("D1", 16), Convert.ToByte("D1", 16));
+                    gs1.Color = Color.FromArgb(255, Convert.ToByte("D1", 16), Convert.ToByte("D1", 16), Convert.ToByte("D1", 16));
                     gs1.Offset = 0;
 
                     GradientStop gs5 = new GradientStop();
